@@ -1,0 +1,58 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Counts time since this component's Start and shows it as mm:ss.
+/// </summary>
+public class RiskTimer : MonoBehaviour {
+
+	public float timer;
+
+	public Text clockText;
+	private float actualTime;
+
+	public static RiskTimer Instance = null;
+
+	public void Awake()
+	{
+		// Only the first instance becomes Instance; later ones do not replace it.
+		if (Instance == null)
+		{
+			Instance = this;
+		}
+	}
+	
+	public void Start()
+	{
+		actualTime = Time.timeSinceLevelLoad;
+	}
+
+    private void Update()
+    {
+		// Without a clock text the timer stops updating, so SaveTimer stores the last value.
+		if (!clockText)
+		{
+			return;
+		}
+
+        timer = Time.timeSinceLevelLoad - actualTime;
+
+        float minute = Mathf.Floor(timer/ 60);
+        // 125 seconds gives minute 2 and second 5.
+        float second = timer % 60;
+
+        // Rounding can show 60 seconds for a moment, such as 00:60 at 59.6.
+        clockText.text = minute.ToString("00") + ":" + Mathf.RoundToInt((float)second).ToString("00");
+    }
+
+    public void SetTimer()
+    {
+        // Update overwrites this each frame from the level time, so the reset lasts one frame.
+        timer = 0;
+    }
+
+	public void SaveTimer()
+	{
+		AppManager.Instance.SaveData("LevelFinishTime", timer);
+	}
+}
