@@ -30,6 +30,10 @@ public class DangerWayPoint : MonoBehaviour {
 		}
 	}
 
+	public void StartPlayerEnter() {
+		StartCoroutine(OnPlayerEnter());
+	}
+
 	/// <summary>
 	/// After the delay, builds one clickable line for each non-null connected point. Array slots
 	/// stay aligned with connectedPoints, so a null neighbour leaves a null slot.

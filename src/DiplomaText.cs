@@ -6,11 +6,10 @@ public class DiplomaText : MonoBehaviour
 {
     public void Start()
     {
-        float sec = AppManager.Instance.LoadTimer();
+        float sec = Mathf.Round(AppManager.Instance.LoadTimer());
         // The time splits into whole minutes and the remaining seconds. For example, 125.6 s gives
         // 02:06.
         float min = Mathf.Floor(sec / 60);
-        // Seconds are rounded, so 59.6 s shows as 00:60 and not 01:00.
         float rest = sec % 60;
         GetComponent<Text>().text = min.ToString("00") + ":" + Mathf.RoundToInt(rest).ToString("00");
     }

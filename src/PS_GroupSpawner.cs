@@ -30,6 +30,11 @@ public class PS_GroupSpawner : MonoBehaviour
             newGroup.transform.position = transform.position +
                                            transform.right * Random.Range(-1f, 1f) * rowWidth +
                                            transform.forward * i * rowDistance;
+            foreach (Animator animator in newGroup.GetComponentsInChildren<Animator>())
+            {
+                animator.enabled = false;
+                StartCoroutine(RestartAnimWithRandomDelay(animator));
+            }
             
             // One group per frame spreads instantiation cost over frames.
             yield return null;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Counts time since this component's Start and shows it as mm:ss.
+/// Counts time since this component's Start or the last SetTimer and shows it as mm:ss.
 /// </summary>
 public class RiskTimer : MonoBehaviour {
 
@@ -37,17 +37,17 @@ public class RiskTimer : MonoBehaviour {
 
         timer = Time.timeSinceLevelLoad - actualTime;
 
-        float minute = Mathf.Floor(timer/ 60);
+        float rounded = Mathf.Round(timer);
+        float minute = Mathf.Floor(rounded / 60);
         // 125 seconds gives minute 2 and second 5.
-        float second = timer % 60;
+        float second = rounded % 60;
 
-        // Rounding can show 60 seconds for a moment, such as 00:60 at 59.6.
         clockText.text = minute.ToString("00") + ":" + Mathf.RoundToInt((float)second).ToString("00");
     }
 
     public void SetTimer()
     {
-        // Update overwrites this each frame from the level time, so the reset lasts one frame.
+        actualTime = Time.timeSinceLevelLoad;
         timer = 0;
     }
 
