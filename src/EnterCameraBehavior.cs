@@ -36,6 +36,11 @@ public class EnterCameraBehavior : MonoBehaviour {
         StartCoroutine(UnFadeInverseSphere());
 	}
 
+	public void HideInverseSphere() {
+        if(!inverseSphere) return;
+        StartCoroutine(FadeInverseSphere());
+	}
+
 	IEnumerator UnFadeInverseSphere() {
 		inverseSphere.SetActive(true);
 		inverseSphereMaterial.color = new Color(0, 0, 0, 0);

@@ -132,10 +132,10 @@ public class LightHandler : MonoBehaviour {
 
     private IEnumerator UpdateReflections() {
         foreach (ReflectionProbe oneReflection in reflections) {
-            oneReflection.RenderProbe();
+            int renderId = oneReflection.RenderProbe();
             // The probes render one after another, and each waits for the previous one to finish
             // so the load is spread over frames.
-            while (!oneReflection.IsFinishedRendering(0)) {
+            while (!oneReflection.IsFinishedRendering(renderId)) {
                 yield return null;
             }
         }

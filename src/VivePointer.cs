@@ -27,6 +27,7 @@ public class VivePointer : MonoBehaviour {
 	public void Update () {
 		RaycastHit hit;
 		if(Physics.Raycast(transform.position, transform.forward, out hit))  {
+			line.enabled = true;
 			if(hit.collider.gameObject.GetComponent<VivePointerTarget>()) {
 				if(currentTarget != hit.collider.gameObject.GetComponent<VivePointerTarget>()) {
 					if(currentTarget) {
