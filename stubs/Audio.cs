@@ -34,22 +34,23 @@ namespace UnityEngine
     {
         struct Voice { public AudioClip clip; public float time; public bool main; }
         List<Voice> voices = new List<Voice>();
+        // A disabled source or inactive object stops, one-shots included.
+        List<Voice> live { get { if (!isActiveAndEnabled) voices.Clear(); return voices; } }
         float vol = 1, pit = 1;
 
         public AudioClip clip { get; set; }
         public float volume { get { return vol; } set { vol = Mathf.Clamp01(value); } }
         public float pitch { get { return pit; } set { pit = Mathf.Clamp(value, -3, 3); } }
-        public bool isPlaying { get { return voices.Count > 0 && isActiveAndEnabled; } }
+        public bool isPlaying { get { return live.Count > 0; } }
 
-        bool Start(AudioClip c, bool main)
+        void Start(AudioClip c, bool main)
         {
-            if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return false; }
-            if (c != null && c.length > 0) voices.Add(new Voice { clip = c, main = main });
-            return true;
+            if (!isActiveAndEnabled) Debug.LogWarning("Can not play a disabled audio source");
+            else if (c != null && c.length > 0) voices.Add(new Voice { clip = c, main = main });
         }
         public void Play()
         {
-            voices.RemoveAll(v => v.main);
+            live.RemoveAll(v => v.main);
             Start(clip, true);
         }
         public void PlayOneShot(AudioClip c) { Start(c, false); }
@@ -60,16 +61,15 @@ namespace UnityEngine
         {
             int n = spectrum.Length, m = 2 * n;
             float[] x = new float[m];
-            if (isPlaying)
-                foreach (Voice v in voices)
+            foreach (Voice v in live)
+            {
+                int end = (int)(v.time * v.clip.frequency), ch = v.clip.channels;
+                for (int j = 0; j < m && channel < ch; j++)
                 {
-                    int end = (int)(v.time * v.clip.frequency), ch = v.clip.channels;
-                    for (int j = 0; j < m && channel < ch; j++)
-                    {
-                        int s = end - m + j;
-                        if (s >= 0 && s < v.clip.samples) x[j] += v.clip.data[s * ch + channel];
-                    }
+                    int s = end - m + j;
+                    if (s >= 0 && s < v.clip.samples) x[j] += v.clip.data[s * ch + channel];
                 }
+            }
             for (int k = 0; k < n; k++)
             {
                 double re = 0, im = 0;
@@ -88,8 +88,7 @@ namespace UnityEngine
         {
             foreach (AudioSource s in Engine.AllLive<AudioSource>())
             {
-                if (!s.isActiveAndEnabled) { s.voices.Clear(); continue; }
-                for (int i = s.voices.Count - 1; i >= 0; i--)
+                for (int i = s.live.Count - 1; i >= 0; i--)
                 {
                     Voice v = s.voices[i];
                     v.time += dt * s.pitch;
