@@ -39,6 +39,7 @@ namespace UnityEngine
         float vol = 1, pit = 1;
 
         public AudioClip clip { get; set; }
+        public bool loop { get; set; }
         public float volume { get { return vol; } set { vol = Mathf.Clamp01(value); } }
         public float pitch { get { return pit; } set { pit = Mathf.Clamp(value, -3, 3); } }
         public bool isPlaying { get { return live.Count > 0; } }
@@ -92,6 +93,7 @@ namespace UnityEngine
                 {
                     Voice v = s.voices[i];
                     v.time += dt * s.pitch;
+                    if (v.main && s.loop) v.time %= v.clip.length;
                     if (v.time >= v.clip.length || v.time < 0) s.voices.RemoveAt(i);
                     else s.voices[i] = v;
                 }
