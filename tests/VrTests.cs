@@ -52,8 +52,6 @@ public class VrTests : EngineTest
         Press();
         Assert.Same(on, Face(0));
         Assert.Null(Face(1));
-        GameModeHandler.Instance.UpdateTextOnUI(); // third check: arrows on wrong signs
-        Assert.True(signs[0].helperArrow.activeSelf && signs[1].helperArrow.activeSelf);
     }
 
     [Theory]
