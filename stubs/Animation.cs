@@ -14,8 +14,7 @@ namespace UnityEngine
     {
         Keyframe[] k;
         public AnimationCurve() : this(new Keyframe[0]) { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-        public Keyframe[] keys { get { return k; } set { k = (Keyframe[])value.Clone(); System.Array.Sort(k, (a, b) => a.time.CompareTo(b.time)); } }
+        public AnimationCurve(params Keyframe[] keys) { k = (Keyframe[])keys.Clone(); System.Array.Sort(k, (a, b) => a.time.CompareTo(b.time)); }
 
         public float Evaluate(float time)
         {
@@ -41,7 +40,6 @@ namespace UnityEngine
         }
         float Get(string n) { int i = names.IndexOf(n); return i < 0 ? 0 : values[i]; }
         public void SetBool(string name, bool value) { Set(name, value ? 1 : 0); }
-        public bool GetBool(string name) { return Get(name) != 0; }
         public void SetFloat(string name, float value) { Set(name, value); }
         public float GetFloat(string name) { return Get(name); }
         public void SetTrigger(string name) { Set(name, 1); }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
+    public enum FFTWindow { Rectangular }
 
     public static class AudioListener
     {
@@ -85,7 +85,7 @@ namespace UnityEngine
         }
 
         // Engine hook, after Update each frame: playing voices advance by dt*pitch and stop at their clip's end.
-        public static void EngineStep(float dt)
+        internal static void EngineStep(float dt)
         {
             foreach (AudioSource s in Engine.AllLive<AudioSource>())
             {

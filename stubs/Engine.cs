@@ -79,7 +79,7 @@ namespace UnityEngine
         static void Broadcast(string message)
         {
             foreach (MonoBehaviour script in Runtime.Scripts())
-                if (script.started && script.isActiveAndEnabled && !script.destroyed) Runtime.SendMessage(script, message);
+                if (script.started && script.isActiveAndEnabled) Runtime.SendMessage(script, message);
         }
 
         public static void Reset()
@@ -98,6 +98,13 @@ namespace UnityEngine
             HeldTriggers.Clear();
             triggersLastFrame.Clear();
             LastHapticPulse = 0;
+            LastHapticButton = 0;
+            CurvedUI.CurvedUIInputModule.ControlMethod = 0;
+            CurvedUI.CurvedUIInputModule.CustomControllerRay = default;
+            CurvedUI.CurvedUIInputModule.CustomControllerButtonDown = false;
+            AudioListener.volume = 1;
+            ReflectionProbe.lastId = 0;
+            Random.InitState(0);
             MousePosition = Vector3.zero;
             QuitRequested = false;
             NavMeshVertices = null;

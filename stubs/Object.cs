@@ -1,4 +1,4 @@
-// Stand-in for Unity's object model: Object, GameObject, Component, Behaviour, MonoBehaviour, ScriptableObject, Transform, RectTransform.
+// Stand-in for Unity's object model: Object, GameObject, Component, Behaviour, MonoBehaviour, ScriptableObject, Transform, RectTransform, the script attributes.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,16 +6,18 @@ using Type = System.Type;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
+    public enum HideFlags { HideAndDontSave = 61 }
 
     public class Object
     {
         internal bool destroyed;
+        static int lastId;
+        private int id = ++lastId;
         private string objectName = "";
         public virtual string name { get { return objectName; } set { objectName = value; } }
         public HideFlags hideFlags;
 
-        public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
+        public int GetInstanceID() { return id; }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
         public override int GetHashCode() { return GetInstanceID(); }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
@@ -40,7 +42,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
         {
-            return (T)Runtime.Clone(original, parent, !instantiateInWorldSpace, false, default, default);
+            return (T)Runtime.Clone(original, parent, instantiateInWorldSpace, false, default, default);
         }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
@@ -52,7 +54,6 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-        public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
         public static Object[] FindObjectsOfType(Type type)
         {
@@ -60,7 +61,7 @@ namespace UnityEngine
                 .Where(c => type.IsInstanceOfType(c) && !c.destroyed).Cast<Object>().ToArray();
         }
 
-        internal Object CloneMembers() { return (Object)MemberwiseClone(); }
+        internal Object CloneMembers() { Object o = (Object)MemberwiseClone(); o.id = ++lastId; return o; }
     }
 
     public class Component : Object
@@ -92,7 +93,7 @@ namespace UnityEngine
                 if (this is MonoBehaviour script && go.activeInHierarchy && Runtime.building == 0) Runtime.UpdateEnabled(script);
             }
         }
-        public bool isActiveAndEnabled { get { return enabledSelf && go && go.activeInHierarchy; } }
+        public bool isActiveAndEnabled { get { return enabledSelf && !destroyed && go && go.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -159,12 +160,12 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (t == null || t.IsAbstract || GetComponent(t)) continue;
-                    if (t == typeof(RectTransform)) Runtime.MakeRectTransform(this);
-                    else AddComponent(t);
-                }
+            {
+                Type t = req.m_Type0;
+                if (t.IsAbstract || GetComponent(t)) continue;
+                if (t == typeof(RectTransform)) Runtime.MakeRectTransform(this);
+                else AddComponent(t);
+            }
             Component c = (Component)System.Activator.CreateInstance(type, true);
             c.go = this;
             components.Add(c);
@@ -188,7 +189,7 @@ namespace UnityEngine
         {
             for (Transform t = tf; !(t is null); t = t.parent)
             {
-                T c = t.go.GetComponent<T>();
+                T c = t.go.activeInHierarchy ? t.go.GetComponent<T>() : default;
                 if (c != null && !(c is Object o && !o)) return c;
             }
             return default;
@@ -204,13 +205,10 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return Runtime.objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
     }
 
-    public enum Space { World, Self }
-
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentTf;
         internal readonly List<Transform> children = new List<Transform>();
@@ -221,7 +219,7 @@ namespace UnityEngine
         public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
         public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
         public Vector3 localScale { get { return scale; } set { scale = value; } }
-        public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
+        public Vector3 localEulerAngles { get { return localRot.eulerAngles; } }
         public Vector3 position
         {
             get { return parentTf is null ? localPos : parentTf.TransformPoint(localPos); }
@@ -232,18 +230,13 @@ namespace UnityEngine
             get { return parentTf is null ? localRot : parentTf.rotation * localRot; }
             set { localRot = parentTf is null ? value : Quaternion.Inverse(parentTf.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return parentTf is null ? scale : Vector3.Scale(parentTf.lossyScale, scale); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+        public Vector3 right { get { return rotation * Vector3.right; } }
+        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Transform parent { get { return parentTf; } set { SetParent(value, true); } }
         public Transform root { get { return parentTf is null ? this : parentTf.root; } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
-        public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-        public Transform Find(string n) { return children.FirstOrDefault(c => c.name == n); }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
@@ -272,40 +265,28 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return localToWorldMatrix.MultiplyVector(v); }
         public Vector3 InverseTransformVector(Vector3 v) { return worldToLocalMatrix.MultiplyVector(v); }
 
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRot = localRot * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void Translate(Vector3 translation) { position += TransformDirection(translation); }
-        public void LookAt(Transform target) { LookAt(target.position); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        public void Rotate(Vector3 eulers) { localRot = localRot * Quaternion.Euler(eulers); }
+        public void LookAt(Vector3 worldPosition)
         {
             Vector3 dir = worldPosition - position;
-            if (dir != Vector3.zero) rotation = Quaternion.LookRotation(dir, worldUp);
+            if (dir != Vector3.zero) rotation = Quaternion.LookRotation(dir);
         }
     }
 
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
-        public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
+        public Rect rect { get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); } }
     }
 
     [System.AttributeUsage(System.AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : System.Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
     public sealed class SerializeField : System.Attribute { }
     public sealed class HideInInspector : System.Attribute { }

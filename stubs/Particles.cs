@@ -1,7 +1,7 @@
 // Stand-in for Unity's particle systems: play and emit state, the emission rate and start colour read and written through the modules; no particles are simulated.
 namespace UnityEngine
 {
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
+    public enum ParticleSystemStopBehavior { StopEmitting = 1 }
 
     public class ParticleSystem : Component
     {

@@ -38,11 +38,9 @@ namespace UnityEngine.Rendering.PostProcessing
     public class BoolParameter
     {
         public bool value;
-        public bool overrideState;
 
         public void Override(bool x)
         {
-            overrideState = true;
             value = x;
         }
     }

@@ -123,7 +123,6 @@ namespace UnityEngine
             if (weights.Length <= index) System.Array.Resize(ref weights, index + 1);
             weights[index] = weight;
         }
-        public float GetBlendShapeWeight(int index) { return index < weights.Length ? weights[index] : 0; }
     }
 
     public class Mesh : Object
@@ -134,7 +133,6 @@ namespace UnityEngine
         public Vector2[] uv { get; set; } = new Vector2[0];
         public int[] triangles { get { return tris; } set { tris = value; RecalculateBounds(); } }
         public Bounds bounds { get; set; }
-        public int blendShapeCount { get { return shapes.Count; } }
 
         public void RecalculateBounds()
         {
@@ -171,7 +169,7 @@ namespace UnityEngine
 
     public class ReflectionProbe : Behaviour
     {
-        static int lastId;
+        internal static int lastId;
         int renderId = -1, renderFrame;
 
         // A render started now is finished from the next frame on; an id that isn't this probe's latest render is not in progress.

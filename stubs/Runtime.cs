@@ -70,7 +70,7 @@ namespace UnityEngine
 
         internal static void UpdateEnabled(MonoBehaviour s)
         {
-            bool on = s.isActiveAndEnabled && s.awoken && !s.destroyed;
+            bool on = s.isActiveAndEnabled && s.awoken;
             if (on == s.enableNotified) return;
             s.enableNotified = on;
             if (on && !s.started) toStart.Add(s);
@@ -124,12 +124,19 @@ namespace UnityEngine
         {
             try
             {
-                if (c.done || !c.routine.MoveNext()) { c.done = true; return; }
+                if (c.done || !c.routine.MoveNext()) { End(c); return; }
             }
-            catch (System.Exception e) { c.done = true; Debug.LogException(e); return; }
+            catch (System.Exception e) { Debug.LogException(e); End(c); return; }
             c.wait = c.routine.Current;
             c.frame = Time.frameCount;
             if (c.wait is WaitForSeconds w) c.until = Time.time + w.seconds;
+        }
+
+        // A routine that ends resumes the routines that yielded it at once.
+        static void End(Coroutine c)
+        {
+            c.done = true;
+            foreach (Coroutine w in routines.Where(w => w.wait == c && !w.done).ToList()) Advance(w);
         }
 
         internal static void RunRoutines(int phase)
@@ -139,11 +146,10 @@ namespace UnityEngine
                 if (c.done || (object)c.owner == null || c.owner.destroyed) { c.done = true; continue; }
                 object w = c.wait;
                 bool ready = phase == 2 ? w is WaitForEndOfFrame
-                    : phase == 0 ? w == null && c.frame < Time.frameCount
-                    : w is WaitForSeconds ? Time.time >= c.until - 1e-5f
+                    : phase == 0 ? !(w is YieldInstruction) && c.frame < Time.frameCount
+                    : w is WaitForSeconds ? c.frame < Time.frameCount && Time.time >= c.until - 1e-5f
                     : w is Coroutine sub ? sub.done
-                    : w is AsyncOperation op ? op.isDone
-                    : w != null && !(w is WaitForEndOfFrame);
+                    : w is AsyncOperation op && op.isDone;
                 if (ready) Advance(c);
             }
             routines.RemoveAll(c => c.done);
@@ -195,6 +201,7 @@ namespace UnityEngine
         }
 
         // Instantiate: copies a GameObject with its children and components; references inside the copy point at the copies.
+        // Unless given a pose, the copy takes the original's world pose, as its local pose under a parent unless in world space.
         internal static Object Clone(Object original, Transform parent, bool worldStays, bool place, Vector3 pos, Quaternion rot)
         {
             GameObject src = original as GameObject ?? (original as Component)?.go;
@@ -214,7 +221,9 @@ namespace UnityEngine
                 foreach (var pair in map.ToList())
                     if (pair.Key is Component c && !(c is Transform))
                         Serializer.CopyFields(c, pair.Value, map, c is MonoBehaviour && !c.GetType().Assembly.Equals(typeof(Runtime).Assembly));
-                if (place) { copy.tf.position = pos; copy.tf.rotation = rot; }
+                if (!place) { pos = src.tf.position; rot = src.tf.rotation; }
+                copy.tf.position = pos;
+                copy.tf.rotation = rot;
                 if (!(parent is null)) copy.tf.SetParent(parent, worldStays || place);
                 foreach (var pair in map) if (pair.Value is MonoBehaviour s) pendingWake.Add(s);
             });
@@ -224,7 +233,7 @@ namespace UnityEngine
         static GameObject CopyTree(GameObject src, Dictionary<object, object> map)
         {
             GameObject g = new GameObject(src.name) { tag = src.tag, layer = src.layer, activeFlag = src.activeFlag };
-            if (src.tf is RectTransform srt) { MakeRectTransform(g); ((RectTransform)g.tf).sizeDelta = srt.sizeDelta; ((RectTransform)g.tf).pivot = srt.pivot; }
+            if (src.tf is RectTransform srt) { MakeRectTransform(g); ((RectTransform)g.tf).sizeDelta = srt.sizeDelta; }
             g.tf.localPosition = src.tf.localPosition;
             g.tf.localRotation = src.tf.localRotation;
             g.tf.localScale = src.tf.localScale;
@@ -234,6 +243,7 @@ namespace UnityEngine
             {
                 Component n = (Component)System.Activator.CreateInstance(c.GetType(), true);
                 n.go = g;
+                if (n is Behaviour b) b.enabled = ((Behaviour)c).enabled;
                 g.components.Add(n);
                 map[c] = n;
             }
@@ -330,19 +340,17 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1 : 0; } }
     }
 
     public static class Time
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; internal set; } = 0.02f;
         public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; internal set; }
     }
 
-    public enum KeyCode { None = 0, F = 102, F5 = 286, JoystickButton14 = 364, JoystickButton15 = 365 }
+    public enum KeyCode { F5 = 286, JoystickButton14 = 364, JoystickButton15 = 365 }
 
     public static class Input
     {
@@ -352,8 +360,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return Engine.Down(key); }
         public static bool GetMouseButton(int button) { return Engine.held.Contains(button); }
     }
-
-    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug
     {
@@ -395,18 +401,14 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-    }
-    public enum LoadSceneMode { Single, Additive }
+    public struct Scene { }
+    public enum LoadSceneMode { Single }
 
     public static class SceneManager
     {
         public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
         internal static AsyncOperation pending;
-        internal static int pendingIndex = -1;
+        internal static int pendingIndex;
 
         public static void LoadScene(int sceneBuildIndex) { pendingIndex = sceneBuildIndex; pending = new AsyncOperation(); }
         public static void LoadScene(string sceneName) { LoadScene(Engine.scenes.FindIndex(s => s.Key == sceneName)); }
@@ -414,11 +416,11 @@ namespace UnityEngine.SceneManagement
 
         internal static void RunPendingLoad()
         {
-            if (pendingIndex < 0) return;
+            if (pending == null) return;
             int index = pendingIndex;
             AsyncOperation op = pending;
-            pendingIndex = -1;
-            if (index >= Engine.scenes.Count) { Debug.LogError("Scene " + index + " couldn't be loaded: it is not in the build list"); return; }
+            pending = null;
+            if (index < 0 || index >= Engine.scenes.Count) { Debug.LogError("Scene couldn't be loaded: it is not in the build list"); return; }
             foreach (GameObject g in Runtime.objects.Where(g => g.tf.parent is null && !g.keep).ToList()) Runtime.DestroyNow(g, true);
             Time.timeSinceLevelLoad = 0;
             Engine.NavMeshVertices = null;
@@ -426,10 +428,10 @@ namespace UnityEngine.SceneManagement
             Debug.Log("Loaded scene " + index + ": " + Engine.scenes[index].Key);
             Runtime.Build(Engine.scenes[index].Value);
             op.isDone = true;
-            sceneLoaded?.Invoke(new Scene { name = Engine.scenes[index].Key, buildIndex = index }, LoadSceneMode.Single);
+            sceneLoaded?.Invoke(new Scene(), LoadSceneMode.Single);
         }
 
-        internal static void Reset() { sceneLoaded = null; pendingIndex = -1; }
+        internal static void Reset() { sceneLoaded = null; pending = null; }
     }
 }
 
