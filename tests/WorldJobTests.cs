@@ -201,18 +201,19 @@ public class WorldJobTests : EngineTest
     [Fact]
     public void CameraInADangerZoneFadesTheSphereAndTheExitRemovesBlockers()
     {
-        AudioListener.volume = 1;
         Material sphere = new Material(Shader.Find("Sphere"));
-        GameObject head = null, blocker = null;
+        GameObject head = null, blocker = null, inverse = null;
+        EnterCameraBehavior danger = null;
         Engine.Build(() =>
         {
             (head = Add<BoxCollider>("Camera", new Vector3(0, 0, -10), Make("ViveSpace").transform).gameObject).tag = "MainCamera";
-            Make("InverseSphere", default, head.transform);
+            inverse = Make("InverseSphere", default, head.transform);
             foreach (bool isExit in new[] { false, true })
             {
                 EnterCameraBehavior zone = Add<EnterCameraBehavior>("Zone", new Vector3(isExit ? 20 : 0, 0, 0));
                 zone.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 4;
                 (zone.isExit, zone.inverseSphereMaterial, zone.fadeTime) = (isExit, sphere, 1);
+                danger = danger ?? zone;
             }
             (blocker = Add<BoxCollider>("Blocker", new Vector3(20, 0, -10)).gameObject).tag = "TS_BlockingObject";
         });
@@ -222,6 +223,9 @@ public class WorldJobTests : EngineTest
         Assert.InRange(AudioListener.volume, 0.4f, 0.6f);
         Seconds(1);
         Assert.True(sphere.color.a >= 1 && AudioListener.volume == 0);
+        danger.HideInverseSphere();
+        Seconds(1.1f);
+        Assert.True(sphere.color.a <= 0 && AudioListener.volume == 1 && !inverse.activeSelf);
 
         blocker.transform.position = new Vector3(20, 0, 0);
         Frames(2);
