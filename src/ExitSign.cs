@@ -163,7 +163,7 @@ public class ExitSign : MonoBehaviour
 
                 Arrow.StartAnim();
 
-                // Puts back the emissive material saved when a cross swapped in NonEmissive.
+                // Puts back the emissive face saved when the first cross swapped in NonEmissive.
                 if (startMaterial != null)
                 {
                     Material[] tempMaterials = rendererSignArrow.materials;
@@ -209,7 +209,7 @@ public class ExitSign : MonoBehaviour
     }
 
     /// <summary>
-    /// Saves slot 1 in startMaterial before replacing it, so a later arrow can put it back.
+    /// Saves slot 1 in startMaterial before its first replacement, so a later arrow can put it back.
     /// </summary>
     private void StandartCross()
     {
@@ -221,7 +221,7 @@ public class ExitSign : MonoBehaviour
 
         Fader = true;
         Material[] tempMaterials = rendererSignArrow.materials;
-        startMaterial = tempMaterials[1];
+        if (startMaterial == null) startMaterial = tempMaterials[1];
         tempMaterials[1] = NonEmissive;
         rendererSignArrow.materials = tempMaterials;
     }
@@ -242,7 +242,7 @@ public class ExitSign : MonoBehaviour
         {
             Fader = true;
             Material[] tempMaterials = rendererSignArrow.materials;
-            startMaterial = tempMaterials[1];
+            if (startMaterial == null) startMaterial = tempMaterials[1];
             tempMaterials[1] = NonEmissive;
             rendererSignArrow.materials = tempMaterials;
         }
@@ -250,7 +250,7 @@ public class ExitSign : MonoBehaviour
         {
             Fader = false;
             Material[] tempMaterials = rendererSignArrow.materials;
-            startMaterial = tempMaterials[1];
+            if (startMaterial == null) startMaterial = tempMaterials[1];
             tempMaterials[1] = NonEmissive;
 
 

@@ -75,13 +75,13 @@ public class ExtinguisherHandler : MonoBehaviour
         // speed of 0 or less never reaches 1 and the loop runs forever.
         while (rateScale != 1 || rateRange != 1)
         {
+            rateScale = Mathf.Clamp01(rateScale + Time.deltaTime * extinguisherGroups[index].wetnessScaleAnimSpeed);
+            rateRange = Mathf.Clamp01(rateRange + Time.deltaTime * extinguisherGroups[index].wetnessRangeAnimSpeed);
             for (int i = 0; i < mats.Length; i++)
             {
                 mats[i].SetFloat("_WetnessScale", rateScale * extinguisherGroups[index].wetnessScale);
                 mats[i].SetFloat("_SplatRange", rateRange * extinguisherGroups[index].wetnessRange);
             }
-            rateScale = Mathf.Clamp01(rateScale + Time.deltaTime * extinguisherGroups[index].wetnessScaleAnimSpeed);
-            rateRange = Mathf.Clamp01(rateRange + Time.deltaTime * extinguisherGroups[index].wetnessRangeAnimSpeed);
 
             yield return null;
         }

@@ -15,6 +15,7 @@ public class RandomizePlaces : MonoBehaviour {
     public static RandomizePlaces Instance { get; private set; } 
     List<GameObject> prefabList;
     Vector3 exitPos;
+    int exitPlaceIndex;
 
     public void Awake() {
         Instance = this;
@@ -36,14 +37,14 @@ public class RandomizePlaces : MonoBehaviour {
     //take a chance to generate the exit, otherwise a random one that is not the exit
     public Transform GetRandomPlace(float exitChance) {
         if(Random.value < exitChance) {
-            return places[exitPrefabIndex];
+            return places[exitPlaceIndex];
         }
         else {
             // The max is exclusive, so the index is drawn from places.Length - 1 values and then
-            // shifted past exitPrefabIndex. With 5 places and exit 2, draws 0..3 become 0, 1, 3,
+            // shifted past exitPlaceIndex. With 5 places and exit 2, draws 0..3 become 0, 1, 3,
             // 4.
             int randomIndex = Random.Range(0, places.Length - 1);
-            if(randomIndex >= exitPrefabIndex) {
+            if(randomIndex >= exitPlaceIndex) {
                 randomIndex++;
             }
             return places[randomIndex];
@@ -59,6 +60,7 @@ public class RandomizePlaces : MonoBehaviour {
             // is never drawn.
             if(prefabList[randIndex] == prefabs[exitPrefabIndex]) {
                 exitPos = instantiatedPrefab.transform.position;
+                exitPlaceIndex = System.Array.IndexOf(places, place);
             }
             prefabList.RemoveAt(randIndex);
         }

@@ -104,6 +104,7 @@ public class PhysicsTests : EngineTest
     public void PersonWalksToARandomPlace()
     {
         PS_AI person = null;
+        Random.InitState(2); // deals the exit prop to the second place, away from its prefab index
         Engine.Build(() =>
         {
             RandomizePlaces places = Make("Places").AddComponent<RandomizePlaces>();
@@ -115,6 +116,7 @@ public class PhysicsTests : EngineTest
         Vector3[] targets = { new Vector3(10, 0, 8), new Vector3(-10, 0, 8) };
         NavMeshAgent agent = person.GetComponent<NavMeshAgent>();
         Frames(2);
+        Assert.Equal(GameObject.Find("ExitProp(Clone)").transform.position, RandomizePlaces.Instance.GetRandomPlace(1).position);
         Assert.True(agent.hasPath);
         Assert.Equal(3.5f, agent.velocity.magnitude, 3);
 

@@ -331,11 +331,15 @@ public class ScenarioJobTests : EngineTest
         Seconds(1.1f);
         Assert.Equal("Arrow", Shown(sign));
         Assert.Same(arrow, sign.Arrow.GetComponent<MeshRenderer>().material.GetTexture("_MainTex"));
-        Assert.Same(way, Face(sign).GetTexture("_EmissionMap"));
+        Material face = Face(sign);
+        Assert.Same(way, face.GetTexture("_EmissionMap"));
 
         exits.LockExitPoint("Main");
-        exits.RecalculateExitSigns();
-        Frames(5);
+        for (int i = 0; i < 2; i++)
+        {
+            exits.RecalculateExitSigns();
+            Frames(5);
+        }
         Assert.Equal("CrossStandard", Shown(sign));
         Assert.Same(stop, Face(sign).GetTexture("_EmissionMap"));
 
@@ -343,6 +347,7 @@ public class ScenarioJobTests : EngineTest
         exits.RecalculateExitSigns();
         Frames(5);
         Assert.Equal("Arrow", Shown(sign));
+        Assert.Same(face, Face(sign));
         Color lit = new Color(0.5f, 1, 0.5f) * 2;
         Assert.Equal(lit, Face(sign).GetColor("_EmissionColor"));
         exits.TurnOffExitSigns();

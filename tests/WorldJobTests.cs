@@ -129,8 +129,7 @@ public class WorldJobTests : EngineTest
         handler.SimulateExtinguisher("Kitchen");
         Assert.Equal(new Vector4(3, 0, 4, 0), floor.GetVector("_SplatCenter"));
         Seconds(3);
-        Assert.InRange(floor.GetFloat("_WetnessScale"), 1.9f, 2);
-        Assert.InRange(floor.GetFloat("_SplatRange"), 4.9f, 5);
+        Assert.Equal((2f, 5f), (floor.GetFloat("_WetnessScale"), floor.GetFloat("_SplatRange")));
         Object.Destroy(handler.gameObject);
         Frames(1);
         Assert.Equal(0, floor.GetFloat("_WetnessScale") + floor.GetFloat("_SplatRange"));
