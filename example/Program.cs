@@ -56,12 +56,19 @@ static class Program
         }
     }
 
-    // The trainee looks at toggles, buttons and walk points until the gaze pointer clicks them; on the diploma, presses Cancel.
+    // The trainee looks at toggles, buttons and walk points until the gaze pointer clicks them; goes back to the menu once with
+    // Cancel and starts again; on the diploma, presses Cancel.
     static IEnumerator Trainee()
     {
         yield return 2f;
         foreach (string n in new[] { "SMOKE", "SMOKE", "STANDARD", "WALK", "FRANÇAIS", "START" })
             foreach (object w in Look(n)) yield return w;
+        yield return Until(() => scene == "Training");
+        yield return 2f;
+        foreach (object w in Cancel()) yield return w;
+        yield return Until(() => scene == "Menu");
+        yield return 3f;
+        foreach (object w in Look("START")) yield return w;
         yield return Until(() => scene == "Training");
         foreach (var (point, pause) in new[] { ("W1", 10f), ("W2", 4f), ("W3", 2f) })
         {
@@ -71,6 +78,11 @@ static class Program
         }
         yield return Until(() => scene == "Diploma");
         yield return 3f;
+        foreach (object w in Cancel()) yield return w;
+    }
+
+    static IEnumerable Cancel()
+    {
         Engine.SetButton("Cancel", true);
         yield return 0f;
         Engine.SetButton("Cancel", false);
@@ -161,7 +173,7 @@ static class Program
         return s;
     }
 
-    // Scene 0: toggles for scenarios, mode, control and language, saved into SelectionSave containers; a start button.
+    // Scene 0: toggles for scenarios, mode, control and language, saved into SelectionSave containers (the scenarios on start); a start button.
     static void Menu()
     {
         scene = "Menu";
@@ -169,8 +181,8 @@ static class Program
         Rig(Vector3.zero);
         SelectionSave scenarios = Selection("SELECTED_SCENARIOS"), mode = Selection("SELECTED_SCENARIO_MODE"), control = Selection("SELECTED_CONTROL");
         Toggle standard = null, matrix = null, teleport = null, walk = null;
-        Toggle smoke = MenuToggle("SMOKE", "SMOKE", scenarios, new Vector3(0, 2.2f, 3), true, () => { scenarios.AddDataToSelection("SMOKE"); scenarios.SaveSelection(); }, () => { scenarios.RemoveDataFromSelection("SMOKE"); scenarios.SaveSelection(); });
-        Toggle fire = MenuToggle("FIRE", "FIRE", scenarios, new Vector3(-1, 2.2f, 3), false, () => { scenarios.AddDataToSelection("FIRE"); scenarios.SaveSelection(); }, () => { scenarios.RemoveDataFromSelection("FIRE"); scenarios.SaveSelection(); });
+        Toggle smoke = MenuToggle("SMOKE", "SMOKE", scenarios, new Vector3(0, 2.2f, 3), true, () => scenarios.AddDataToSelection("SMOKE"), () => scenarios.RemoveDataFromSelection("SMOKE"));
+        Toggle fire = MenuToggle("FIRE", "FIRE", scenarios, new Vector3(-1, 2.2f, 3), false, () => scenarios.AddDataToSelection("FIRE"), () => scenarios.RemoveDataFromSelection("FIRE"));
         Put<ToggleHandler>("ScenarioToggles").toggles = new[] { fire, smoke };
         matrix = MenuToggle("MATRIX", "MATRIX", mode, new Vector3(-0.5f, 1.2f, 3), true, () => { mode.SaveOnlyOneData("MATRIX"); standard.isOn = false; }, null);
         standard = MenuToggle("STANDARD", "STANDARD", mode, new Vector3(-1.5f, 1.2f, 3), false, () => { mode.SaveOnlyOneData("STANDARD"); matrix.isOn = false; }, null);
@@ -181,7 +193,7 @@ static class Program
         Put<LanguageText>("LanguageText").LanguageAsset = language;
         Label("Title_ENG", "ENG", "Choose your training");
         Label("Title_FRA", "FRA", "Choisissez votre formation");
-        Target(Make("START", new Vector3(0, 0.6f, 3)), new Vector3(0.8f, 0.3f, 0.1f), () => app.LoadScene(1));
+        Target(Make("START", new Vector3(0, 0.6f, 3)), new Vector3(0.8f, 0.3f, 0.1f), () => { scenarios.SaveSelection(); app.LoadScene(1); });
     }
 
     static SelectionSave Selection(string container) { SelectionSave s = Put<SelectionSave>(container); s.saveContainerName = container; return s; }
