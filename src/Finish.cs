@@ -9,7 +9,7 @@ public class Finish : MonoBehaviour
 
     public void OnTriggerEnter(Collider other)
     {
-        if (other.tag == "PlayerBody")
+        if (enabled && other.tag == "PlayerBody")
         {
             // Without a timer nothing is saved, nothing is loaded and the trigger stays enabled.
             if(RiskTimer.Instance == null)

@@ -54,6 +54,8 @@ public class PS_AI : MonoBehaviour
     {
         person.enabled = false;
         personMovement.enabled = false;
+        // Stops FixedUpdate, so the disabled agent is asked for no more targets.
+        enabled = false;
 
         Rigidbody[] parts = GetComponentsInChildren<Rigidbody>();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 using UnityEngine;
 
@@ -20,6 +21,7 @@ public class RiskHandler : MonoBehaviour {
 
     private Transform mainRiskPosition;
     private int currentRiskPriority;
+    private readonly List<Risk> runningRisks = new List<Risk>();
 
     public void Awake() {
         Instance = this;
@@ -29,6 +31,8 @@ public class RiskHandler : MonoBehaviour {
         for (int i = 0; i < riskGroups.Length; i++) {
             if (riskGroups[i].name == name) {
                 riskGroups[i].risk.StartRisk();
+                runningRisks.Remove(riskGroups[i].risk);
+                runningRisks.Add(riskGroups[i].risk);
                 // A later risk with equal priority replaces the earlier one because the comparison
                 // is >=. Risks without a position never change the tracked one.
                 if (riskGroups[i].risk.riskPositionForUser != null && riskGroups[i].risk.riskPriority >= currentRiskPriority) {
@@ -46,11 +50,13 @@ public class RiskHandler : MonoBehaviour {
         for (int i = 0; i < riskGroups.Length; i++) {
             if (riskGroups[i].name == name) {
                 riskGroups[i].risk.TerminateRisk();
-                // Priority resets to 0 only when the terminated risk is the one being tracked.
-                // Ending any other risk leaves the main position as it is.
+                runningRisks.Remove(riskGroups[i].risk);
+                // Ending the tracked risk hands the main position to the running risks; ending any
+                // other risk leaves the main position as it is.
                 if(riskGroups[i].risk.riskPositionForUser != null && mainRiskPosition == riskGroups[i].risk.riskPositionForUser) {
                     mainRiskPosition = null;
                     currentRiskPriority = 0;
+                    TrackRunningRisks();
                 }
                 return;
             }
@@ -60,6 +66,24 @@ public class RiskHandler : MonoBehaviour {
     public void CheckPowerDependentRisks() {
         for (int i = 0; i < riskGroups.Length; i++) {
             riskGroups[i].risk.CheckPowerDependency();
+            // A risk stopped by the power loss no longer runs, and if tracked it hands over too.
+            if (riskGroups[i].risk.dependsOnThePower && runningRisks.Remove(riskGroups[i].risk) && mainRiskPosition == riskGroups[i].risk.riskPositionForUser) {
+                mainRiskPosition = null;
+                currentRiskPriority = 0;
+                TrackRunningRisks();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Tracks the highest-priority running risk with a position; of equal ones the latest started.
+    /// </summary>
+    private void TrackRunningRisks() {
+        foreach (Risk risk in runningRisks) {
+            if (risk.riskPositionForUser != null && risk.riskPriority >= currentRiskPriority) {
+                mainRiskPosition = risk.riskPositionForUser;
+                currentRiskPriority = risk.riskPriority;
+            }
         }
     }
 

@@ -94,7 +94,7 @@ public class ScenarioHandler : MonoBehaviour {
         for (int i = 0; i < possibleScenarios.Length; i++) {
             // Takes the mode of the first matching entry. If one Scenario asset is listed twice
             // under different types, the earlier one wins.
-            if (activeScenarios[selectedScenario].Equals(possibleScenarios[i].scenario)) {
+            if (possibleScenarios[i].scenario == activeScenarios[selectedScenario]) {
                 CurrentlySelectedMode = possibleScenarios[i].type;
                 break;
             }

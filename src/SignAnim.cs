@@ -106,8 +106,8 @@ public class SignAnim : MonoBehaviour
 		while (time <= speedTime)
 		{
 			time += Time.deltaTime;
-			// t is time over speedTime, so with speedTime 2 the fade-out starts at alpha near 0.5.
-			whiteColor.a = Mathf.Lerp (1, 0, time / speedTime);
+			// t counts from the middle of speedTime, so the fade-out starts at full alpha.
+			whiteColor.a = Mathf.Lerp (1, 0, (time - speedTime/2) / (speedTime/2));
 			GetComponent<MeshRenderer>().material.SetColor("_Color", whiteColor);
 			yield return new WaitForEndOfFrame();
 		}

@@ -96,7 +96,7 @@ public class WorldJobTests : EngineTest
     public void MainRiskPositionFollowsPriorityAndTermination()
     {
         Engine.Build(() => risks = Handler(AddRisk<Risk_Evacuation>("Low", priority: 1, placed: true), AddRisk<Risk_Evacuation>("High", priority: 2, placed: true),
-            AddRisk<Risk_Evacuation>("Rival", priority: 2, placed: true), AddRisk<Risk_Evacuation>("Unplaced", priority: 9)));
+            AddRisk<Risk_Evacuation>("Rival", priority: 2, placed: true), AddRisk<Risk_Evacuation>("Unplaced", priority: 9), AddRisk<Risk_Evacuation>("Cut", true, 3, true)));
         Frames(1);
         string Main(string start = null, string stop = null)
         {
@@ -110,8 +110,11 @@ public class WorldJobTests : EngineTest
         Assert.Equal("HighSpot", Main("Unplaced"));
         Assert.Equal("RivalSpot", Main("Rival"));
         Assert.Equal("RivalSpot", Main(stop: "High"));
-        Assert.Null(Main(stop: "Rival"));
-        Assert.Equal("LowSpot", Main("Low"));
+        Assert.Equal("LowSpot", Main(stop: "Rival"));
+        Assert.Equal("CutSpot", Main("Cut"));
+        risks.CheckPowerDependentRisks();
+        Assert.Equal("LowSpot", Main());
+        Assert.Null(Main(stop: "Low"));
     }
 
     [Fact]
