@@ -108,7 +108,7 @@ public class CCTVHandler : MonoBehaviour
         {
             //Find cameras in player view
             List<Camera> possibleCameras = new List<Camera>();
-            List<Camera> possibleCameras2 = new List<Camera>();
+            List<Camera> visibleCameras = new List<Camera>();
             foreach (Camera cam in cameras)
             {
                 Vector3 screenPoint = cam.WorldToScreenPoint(player.position);
@@ -129,21 +129,21 @@ public class CCTVHandler : MonoBehaviour
                 Vector3 origin = cam.transform.position + cam.transform.forward * (cam.nearClipPlane);
                 if (!Physics.Raycast(origin, (player.position - origin).normalized, Vector3.Distance(origin, player.position), raycastMask))
                 {
-                    possibleCameras2.Add(cam);
+                    visibleCameras.Add(cam);
                 }
             }
 
             //Find closest camera
-            if (possibleCameras2.Count > 1)
+            if (visibleCameras.Count > 1)
             {
-                possibleCameras2 = possibleCameras2.OrderBy(x => Vector3.Distance(x.transform.position, player.position)).ToList();
+                visibleCameras = visibleCameras.OrderBy(x => Vector3.Distance(x.transform.position, player.position)).ToList();
             }
 
             //Set output
-            if (possibleCameras2.Count >= 1)
+            if (visibleCameras.Count >= 1)
             {
                 // Only the chosen camera stays active, so only it writes into the shared texture.
-                StartCamera(possibleCameras2[0]);
+                StartCamera(visibleCameras[0]);
             }
             else
             {

@@ -41,9 +41,9 @@ public class PS_AI : MonoBehaviour
 
         // Velocity in local space. Dividing by walkSpeed gives the blend values, e.g. 1.5 forward
         // yields WalkDirection 1.
-        Vector3 normalizedSpeed = transform.InverseTransformVector(person.velocity);
-        personMovement.SetFloat("WalkDirection", normalizedSpeed.z / PS_Config.walkSpeed);
-        personMovement.SetFloat("WalkSide", normalizedSpeed.x / PS_Config.walkSpeed);
+        Vector3 localVelocity = transform.InverseTransformVector(person.velocity);
+        personMovement.SetFloat("WalkDirection", localVelocity.z / PS_Config.walkSpeed);
+        personMovement.SetFloat("WalkSide", localVelocity.x / PS_Config.walkSpeed);
 
         // Height is ignored so slopes or step offsets do not block arrival.
         if (Vector3.ProjectOnPlane(currentTargetPos - transform.position, Vector3.up).magnitude < stopDistance)

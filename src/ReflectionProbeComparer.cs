@@ -15,10 +15,8 @@ public class ReflectionProbeComparer : IComparer<ReflectionProbe>
 
     public int Compare(ReflectionProbe a, ReflectionProbe b)
     {
-        // These are plain distances despite the names; ordering would be the same with squared
-        // distance.
-        float lhsSqrDistance = Vector3.Distance(a.transform.position, referencePos);
-        float rhsSqrDistance = Vector3.Distance(b.transform.position, referencePos);
-        return lhsSqrDistance.CompareTo(rhsSqrDistance);
+        float lhsDistance = Vector3.Distance(a.transform.position, referencePos);
+        float rhsDistance = Vector3.Distance(b.transform.position, referencePos);
+        return lhsDistance.CompareTo(rhsDistance);
     }
 }

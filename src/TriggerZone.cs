@@ -83,7 +83,7 @@ public class TriggerZone : MonoBehaviour
     }
 
     /// <summary>
-    /// Mirrors OnTriggerExit's partner, with separate counters for onExit.
+    /// Mirrors OnTriggerEnter, with separate counters for onExit.
     /// </summary>
     public void OnTriggerExit(Collider other)
     {

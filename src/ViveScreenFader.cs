@@ -16,7 +16,7 @@ public class ViveScreenFader : MonoBehaviour
     /// <summary>
     /// Holds only RGB. Alpha always comes from SetFade.
     /// </summary>
-    private Color c;
+    private Color fadeColor;
     private bool hasFade;
 
     public void Awake()
@@ -37,13 +37,13 @@ public class ViveScreenFader : MonoBehaviour
 
     public void SetFade(float alpha)
     {
-        mat.color = new Color(c.r, c.g, c.b, alpha);
+        mat.color = new Color(fadeColor.r, fadeColor.g, fadeColor.b, alpha);
     }
 
     public void SetColor(Color newColor)
     {
         // The current alpha is kept.
-        c = new Color(newColor.r, newColor.g, newColor.b);
+        fadeColor = new Color(newColor.r, newColor.g, newColor.b);
         SetFade(mat.color.a);
     }
 
