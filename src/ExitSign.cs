@@ -84,10 +84,9 @@ public class ExitSign : MonoBehaviour
         // with the stop texture.
         if (ScenarioHandler.Instance.activeScenario.WrongTurnInitID != null)
         {
-            int[] txt = ScenarioHandler.Instance.activeScenario.WrongTurnInitID;
-            foreach (var nu in txt)
+            foreach (int wrongTurnID in ScenarioHandler.Instance.activeScenario.WrongTurnInitID)
             {
-                if (nu.Equals(ID))
+                if (wrongTurnID.Equals(ID))
                 {
                     Arrow.gameObject.SetActive(false);
                     Cross.gameObject.SetActive(false);

@@ -75,6 +75,6 @@ public class ExitSignCollider : MonoBehaviour
     {
         // A sign matches when it is lit exactly when its path is shown, or dark exactly when it is
         // not.
-        isMatch = GetComponent<ExitSign>().isShowPath == enabledSign ? true : false;
+        isMatch = GetComponent<ExitSign>().isShowPath == enabledSign;
     }
 }

@@ -42,7 +42,7 @@ public class RiskTimer : MonoBehaviour {
         // 125 seconds gives minute 2 and second 5.
         float second = rounded % 60;
 
-        clockText.text = minute.ToString("00") + ":" + Mathf.RoundToInt((float)second).ToString("00");
+        clockText.text = minute.ToString("00") + ":" + Mathf.RoundToInt(second).ToString("00");
     }
 
     public void SetTimer()

@@ -51,8 +51,7 @@ public class ScenarioHandler : MonoBehaviour {
             if (AppManager.Instance.LoadData("SELECTED_SCENARIO_MODE") != null) {
                 // Only the first stored mode string is read. An unknown value leaves Undefinied,
                 // which lets every type through.
-                string modeTemp = (AppManager.Instance.LoadData("SELECTED_SCENARIO_MODE") as List<string>)[0];
-                switch (modeTemp) {
+                switch ((AppManager.Instance.LoadData("SELECTED_SCENARIO_MODE") as List<string>)[0]) {
                     case "STANDARD":
                         selectedType = ScenarioType.Standard;
                         break;
